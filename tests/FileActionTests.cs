@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ValreRo.Tests
 {
-    // the actions behind the licence gate
+    // the actions behind the licence gate, with the stand-ins of stubs/ for kernel32 and DeleteLocked
     public class FileActionTests
     {
         [Fact]
@@ -38,6 +38,59 @@ namespace ValreRo.Tests
                 Assert.True(app.Copy(Path.Combine(temp.Path, "tree"), output));
                 Assert.Equal("one", File.ReadAllText(Path.Combine(output, "a.txt")));
                 Assert.Equal("two", File.ReadAllText(Path.Combine(output, "tree", "sub", "b.txt")));
+            }
+        }
+
+        [Fact]
+        public void RemoveShortensEveryFileNameKeepingExtensions()
+        {
+            using (TempFolder temp = new TempFolder())
+            {
+                temp.File("folder/report123.txt");
+                temp.File("folder/sub/notes456.md");
+                TestApp.length = 3;
+
+                Assert.True(TestAppProbe.Rename(Path.Combine(temp.Path, "folder"), temp.Path));
+
+                Assert.True(File.Exists(Path.Combine(temp.Path, "folder", "report.txt")));
+                Assert.True(File.Exists(Path.Combine(temp.Path, "folder", "sub", "notes.md")));
+                Assert.Equal(2, Directory.GetFiles(temp.Path, "*", SearchOption.AllDirectories).Length);
+            }
+        }
+
+        [Fact]
+        public void LongPathListsFoldersAfterTheirContentsAndDeletesThemAll()
+        {
+            using (TempFolder temp = new TempFolder())
+            {
+                temp.File("top.txt");
+                temp.File("a/b/deep.txt");
+                string root = "\\\\?\\" + temp.Path;
+
+                var entries = LongPath.FindFilesAndDirs(root);
+
+                Assert.Equal(4, entries.Count);
+                Assert.True(entries.IndexOf(root + "\\a\\b\\deep.txt") < entries.IndexOf(root + "\\a\\b"));
+                Assert.True(entries.IndexOf(root + "\\a\\b") < entries.IndexOf(root + "\\a"));
+                Assert.Contains(root + "\\top.txt", entries);
+                Assert.True(entries.All(LongPath.DeleteFolderPathTooLong));
+                Assert.True(LongPath.DeleteFolderPathTooLong(root));
+                Assert.False(Directory.Exists(temp.Path));
+            }
+        }
+
+        [Fact]
+        public void XCopyAndForceDeleteWorkOnTheirFiles()
+        {
+            using (TempFolder temp = new TempFolder())
+            {
+                string file = temp.File("a.txt", "locked");
+                string copy = Path.Combine(temp.Path, "b.txt");
+
+                Assert.True(new CopyRename().XCopy("\\\\?\\" + file, copy));
+                Assert.Equal("locked", File.ReadAllText(copy));
+                Assert.True(new TestAppProbe().ForceDelete(file));
+                Assert.False(File.Exists(file));
             }
         }
     }
