@@ -72,11 +72,7 @@ static int next_match(find_handle *h, WIN32_FIND_DATAW *data)
         struct stat st;
         memset(data, 0, sizeof *data);
         if (fstatat(dirfd(h->dir), entry->d_name, &st, AT_SYMLINK_NOFOLLOW) == 0)
-        {
             data->dwFileAttributes = S_ISDIR(st.st_mode) ? FILE_ATTRIBUTE_DIRECTORY : FILE_ATTRIBUTE_NORMAL;
-            data->nFileSizeHigh = (uint64_t)st.st_size >> 32;
-            data->nFileSizeLow = (uint32_t)st.st_size;
-        }
         convert("UTF-16LE", "UTF-8", entry->d_name, strlen(entry->d_name), (char *)data->cFileName, sizeof data->cFileName - 2);
         return 1;
     }
