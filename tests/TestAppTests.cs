@@ -161,6 +161,10 @@ namespace ValreRo.Tests
             Assert.Equal("folder", input.Data);
             Assert.Equal(new[] { "first", "-second" }, cmdLine.FileArgs.Cast<string>());
             Assert.Throws<CommandlineException>(() => cmdLine.ParseCmdLineToArgs(new[] { "+input", "+input" }));
+
+            cmdLine.ArgumentPrefixes = new[] { "--" };
+            cmdLine.ParseCmdLineToArgs(new[] { "--input", "other" });
+            Assert.Equal("other", input.Data);
         }
     }
 }

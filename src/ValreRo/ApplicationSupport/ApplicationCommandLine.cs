@@ -33,7 +33,7 @@ namespace ValreRo.ApplicationSupport
             foreach( string argPrefix in _argPrefixes )
             {
                 // grab its length
-                string txtPart = arg.Substring( 0, argPrefix.Length );
+                string txtPart = arg.Substring( 0, Math.Min( arg.Length, argPrefix.Length ) );
 
                 // compare
                 if( argPrefix.CompareTo( txtPart ) == 0 )
@@ -74,7 +74,7 @@ namespace ValreRo.ApplicationSupport
                 if( IsCommandLineArg( args[ iArgPos ] ) )
                 {
                     // strip off the prefix to the arg.
-                    string arg = args[ iArgPos ].Substring( 1 );
+                    string arg = args[ iArgPos ].Substring( Array.Find( _argPrefixes, prefix => args[ iArgPos ].StartsWith( prefix ) ).Length );
 
                     // now try to get this from the hashtable.
                     if( _hCommandLineArgs.ContainsKey( arg ) )
