@@ -16,6 +16,7 @@
 
 #define FILE_ATTRIBUTE_DIRECTORY 0x10
 #define FILE_ATTRIBUTE_NORMAL 0x80
+#define INVALID_FILE_ATTRIBUTES 0xFFFFFFFF
 #define MOVEFILE_REPLACE_EXISTING 0x1
 #define INVALID_HANDLE_VALUE ((void *)-1)
 
@@ -148,5 +149,23 @@ int CopyFileW(const uint16_t *existing, const uint16_t *newName, int failIfExist
     }
     if (in >= 0) close(in);
     free(from); free(to);
+    return ok;
+}
+
+uint32_t GetFileAttributesW(const uint16_t *fileName)
+{
+    char *path = unix_path(fileName);
+    struct stat st;
+    uint32_t attributes = stat(path, &st) != 0 ? INVALID_FILE_ATTRIBUTES
+        : S_ISDIR(st.st_mode) ? FILE_ATTRIBUTE_DIRECTORY : FILE_ATTRIBUTE_NORMAL;
+    free(path);
+    return attributes;
+}
+
+int CreateDirectoryW(const uint16_t *pathName, void *securityAttributes)
+{
+    char *path = unix_path(pathName);
+    int ok = mkdir(path, 0777) == 0;
+    free(path);
     return ok;
 }

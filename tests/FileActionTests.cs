@@ -20,6 +20,12 @@ namespace ValreRo.Tests
                 Assert.True(app.Delete(Path.Combine(temp.Path, "tree")));
                 Assert.Empty(Directory.GetFileSystemEntries(temp.Path));
                 Assert.False(app.Delete(file));
+
+                // a path too long for System.IO, given with its \\?\ prefix as the usage shows
+                string deep = Path.Combine(temp.Path, string.Join("/", Enumerable.Repeat("folder", 40)));
+                temp.File(deep + "/c.txt");
+                Assert.True(app.Delete("\\\\?\\" + deep.Replace('/', '\\')));
+                Assert.False(Directory.Exists(deep));
             }
         }
 
@@ -38,6 +44,13 @@ namespace ValreRo.Tests
                 Assert.True(app.Copy(Path.Combine(temp.Path, "tree"), output));
                 Assert.Equal("one", File.ReadAllText(Path.Combine(output, "a.txt")));
                 Assert.Equal("two", File.ReadAllText(Path.Combine(output, "tree", "sub", "b.txt")));
+
+                // a part that cannot be copied fails the copy, and the fallback copies the rest
+                temp.File("tree/a.txt", "three");
+                Directory.Delete(Path.Combine(output, "tree"), true);
+                temp.File("out/tree/sub", "a file where the copy needs a folder");
+                Assert.False(app.Copy(Path.Combine(temp.Path, "tree"), output));
+                Assert.Equal("three", File.ReadAllText(Path.Combine(output, "tree", "a.txt")));
             }
         }
 

@@ -69,6 +69,12 @@ namespace ValreRo
             return results;
         }
 
+        // path with the "\\?\" prefix, which a path given as the usage shows already carries
+        public static string Prefixed(string path)
+        {
+            return path.StartsWith("\\\\?\\") ? path : "\\\\?\\" + path;
+        }
+
         // deletes the file, or the empty folder, at path
         public static bool DeleteFolderPathTooLong(string path)
         {

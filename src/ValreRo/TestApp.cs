@@ -107,6 +107,7 @@ namespace ValreRo
                     case LptAction.Delete: Delete(); break;
                     case LptAction.Copy: Copy(); break;
                     case LptAction.Remove: Remove(); break;
+                    case LptAction.Truncate:
                     case LptAction.Invalid:
                         Console.WriteLine("You haven't specified right action to be performed");
                         PrintHelp();
@@ -153,7 +154,7 @@ namespace ValreRo
             try
             {
                 Console.WriteLine("Renaming: " + input);
-                RenameFile(input, System.IO.Directory.GetCurrentDirectory());
+                RenameFile(input, Path.GetDirectoryName(input));
             }
             catch { }
         }
@@ -230,7 +231,10 @@ namespace ValreRo
                 Console.WriteLine("Copying: " + input);
                 CopyFileA(input, output);
             }
-            catch { }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.Message);
+            }
 
         }
 
@@ -274,24 +278,20 @@ namespace ValreRo
 
         public static void copyDirectory(string Src, string Dst)
         {
-            try
+            if (Dst[Dst.Length - 1] != Path.DirectorySeparatorChar)
+                Dst += Path.DirectorySeparatorChar;
+
+            if (!System.IO.Directory.Exists(Dst))
+                System.IO.Directory.CreateDirectory(Dst);
+
+            String[] Files = System.IO.Directory.GetFileSystemEntries(Src);
+            foreach (string Element in Files)
             {
-                if (Dst[Dst.Length - 1] != Path.DirectorySeparatorChar)
-                    Dst += Path.DirectorySeparatorChar;
-
-                if (!System.IO.Directory.Exists(Dst))
-                    System.IO.Directory.CreateDirectory(Dst);
-
-                String[] Files = System.IO.Directory.GetFileSystemEntries(Src);
-                foreach (string Element in Files)
-                {
-                    if (System.IO.Directory.Exists(Element))
-                        copyDirectory(Element, Dst + Path.GetFileName(Element));
-                    else
-                        System.IO.File.Copy(Element, Dst + Path.GetFileName(Element), true);
-                }
+                if (System.IO.Directory.Exists(Element))
+                    copyDirectory(Element, Dst + Path.GetFileName(Element));
+                else
+                    System.IO.File.Copy(Element, Dst + Path.GetFileName(Element), true);
             }
-            catch { }
         }
         protected bool CopyFileA(string sourcefilePath, String destinationDirectory)
         {
@@ -309,7 +309,7 @@ namespace ValreRo
             {
 
                 CopyRename c = new CopyRename();
-                c.XCopy("\\\\?\\" + sourcefilePath, Path.Combine(destinationDirectory, Path.GetFileName(sourcefilePath)));
+                c.XCopy(LongPath.Prefixed(sourcefilePath), Path.Combine(destinationDirectory, Path.GetFileName(sourcefilePath)));
             }
 #endregion
             return false;
@@ -344,12 +344,12 @@ namespace ValreRo
             }
             catch (PathTooLongException)
             {
-                System.Collections.Generic.List<string> lst = LongPath.FindFilesAndDirs("\\\\?\\" + filePath);
+                System.Collections.Generic.List<string> lst = LongPath.FindFilesAndDirs(LongPath.Prefixed(filePath));
                 foreach (string fl in lst)
                 {
                     LongPath.DeleteFolderPathTooLong(fl);
                 }
-              return LongPath.DeleteFolderPathTooLong("\\\\?\\" + filePath);
+              return LongPath.DeleteFolderPathTooLong(LongPath.Prefixed(filePath));
             }
             catch (System.IO.IOException)  //File is locked
             {
@@ -361,12 +361,12 @@ namespace ValreRo
                 }
                 else
                 {
-                    System.Collections.Generic.List<string> lst = LongPath.FindFilesAndDirs("\\\\?\\" + filePath);
+                    System.Collections.Generic.List<string> lst = LongPath.FindFilesAndDirs(LongPath.Prefixed(filePath));
                     foreach (string fl in lst)
                     {
                         LongPath.DeleteFolderPathTooLong(fl);
                     }
-                    return LongPath.DeleteFolderPathTooLong("\\\\?\\" + filePath);
+                    return LongPath.DeleteFolderPathTooLong(LongPath.Prefixed(filePath));
                 }
 
             }
