@@ -242,13 +242,11 @@ namespace ValreRo
         {
             try
             {
-                string newPath = "\\\\?\\" + sourcefilePath;
+                string name = Path.GetFileNameWithoutExtension(sourcefilePath);
+                name = name.Substring(0, name.Length - length);
 
-                string str = Path.GetFileNameWithoutExtension(sourcefilePath);
-                str = str.Substring(0, str.Length - length);
-
-                string ext = Path.GetDirectoryName(sourcefilePath) + "\\" + str + Path.GetExtension(sourcefilePath);
-                return MoveFileEx(sourcefilePath, ext, MoveFileFlags.MOVEFILE_COPY_ALLOWED);
+                string newPath = Path.GetDirectoryName(sourcefilePath) + "\\" + name + Path.GetExtension(sourcefilePath);
+                return MoveFileEx(sourcefilePath, newPath, MoveFileFlags.MOVEFILE_COPY_ALLOWED);
             }
 #region catch all
             catch (ArgumentException)
