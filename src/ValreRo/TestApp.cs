@@ -469,7 +469,7 @@ namespace ValreRo
                 // if this command arg is selected we need to act.
                 if (cmdArg.Selected)
                 {
-                    string arg = cmdArg.Argument.ToString();
+                    string arg = cmdArg.Argument;
 
                     // decide on what they wanted
                     switch (arg)
@@ -478,8 +478,7 @@ namespace ValreRo
                         // /length
                         case "length":
                             {
-                                string data = (cmdArg as ApplicationSupport.DataCommandLineArgument).Data;
-                                int.TryParse(data, out length);
+                                int.TryParse((cmdArg as ApplicationSupport.DataCommandLineArgument).Data, out length);
 
                                 break;
                             }
@@ -487,22 +486,19 @@ namespace ValreRo
                         // /input
                         case "input":
                             {
-                                string data = (cmdArg as ApplicationSupport.DataCommandLineArgument).Data;
-                                input = data;
+                                input = (cmdArg as ApplicationSupport.DataCommandLineArgument).Data;
                                 break;
                             }
 
                         case "output":
                             {
-                                string data = (cmdArg as ApplicationSupport.DataCommandLineArgument).Data;
-                                output = data;
+                                output = (cmdArg as ApplicationSupport.DataCommandLineArgument).Data;
                                 break;
                             }
                         case "action":
                             try
                             {
-                                string data = (cmdArg as ApplicationSupport.DataCommandLineArgument).Data;
-                                lptAction = (LptAction)Enum.Parse(typeof(LptAction), data, true);
+                                lptAction = (LptAction)Enum.Parse(typeof(LptAction), (cmdArg as ApplicationSupport.DataCommandLineArgument).Data, true);
                             }
                             catch (Exception)
                             { // Couldn't Parse. Invalid argument
